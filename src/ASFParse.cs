@@ -170,12 +170,16 @@ namespace ASFBufferFix
 
 		/// <summary>
 		/// The stored size counts the 16-byte GUID and 8-byte size as well, so 24 is subtracted. A
-		/// size of 30 gives 6 payload bytes.
+		/// size of 30 gives 6 payload bytes. A size below 24 comes from a damaged file and throws, as
+		/// subtracting would wrap round and send the parser back to the same object forever.
 		/// </summary>
 		private void ReadObjectHeader(out Guid objGuid, out ulong objSize)
 		{
 			objGuid = ReadGuid();
-			objSize = ReadUInt64() - 24;
+			objSize = ReadUInt64();
+			if (objSize < 24)
+				throw new Exception("This ASF file is damaged.");
+			objSize -= 24;
 		}
 
 		private Guid ReadGuid()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -131,13 +132,21 @@ namespace ASFBufferFix.Tests
 		}
 
 		[Fact]
-		public void NonAsfFileThrowsAndIsLeftUnlocked()
+		public void BadFilesThrowAndAreLeftUnlocked()
 		{
-			string path = WriteTemp(Obj(ExtendedStreamPropertiesGuid, Pattern(64)));
+			// A file with no ASF header, and one that ends in an object of size zero, as a truncated
+			// file padded with zeros does.
+			string notAsf = WriteTemp(Obj(ExtendedStreamPropertiesGuid, Pattern(64)));
+			string damaged = WriteTemp(Obj(HeaderGuid, new byte[6], Obj(ExtendedStreamPropertiesGuid, Pattern(64)), new byte[24]));
 
-			Exception ex = Assert.Throws<Exception>(() => new ASFParse(path));
-			Assert.Equal("This is not an ASF file.", ex.Message);
-			new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+			foreach (Tuple<string, string> bad in new[] { Tuple.Create(notAsf, "This is not an ASF file."), Tuple.Create(damaged, "This ASF file is damaged.") })
+			{
+				// The parse runs aside, so that one that never ends fails the test instead of hanging it.
+				Task<Exception> parse = Task.Run(() => Record.Exception(() => new ASFParse(bad.Item1)));
+				Assert.True(parse.Wait(10000));
+				Assert.Equal(bad.Item2, parse.Result.Message);
+				new FileStream(bad.Item1, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+			}
 		}
 	}
 }
