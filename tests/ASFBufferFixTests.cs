@@ -142,7 +142,7 @@ namespace ASFBufferFix.Tests
 			foreach (Tuple<string, string> bad in new[] { Tuple.Create(notAsf, "This is not an ASF file."), Tuple.Create(damaged, "This ASF file is damaged.") })
 			{
 				// The parse runs aside, so that one that never ends fails the test instead of hanging it.
-				Task<Exception> parse = Task.Run(() => Record.Exception(() => new ASFParse(bad.Item1)));
+				Task<Exception> parse = Task.Run(() => Assert.Throws<Exception>(() => new ASFParse(bad.Item1)));
 				Assert.True(parse.Wait(10000));
 				Assert.Equal(bad.Item2, parse.Result.Message);
 				new FileStream(bad.Item1, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
